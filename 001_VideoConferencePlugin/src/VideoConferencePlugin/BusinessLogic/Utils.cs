@@ -1,0 +1,84 @@
+using System;
+using System.IO;
+using System.Security.Cryptography;
+using VideoConferenceAddin.BusinessLogic;
+
+namespace VideoConferencePlugin.BusinessLogic
+{
+    class Utils
+    {
+        /// <summary>
+        /// To Check MD5sum
+        /// </summary>
+        /// <param name="md5Hash"></param>
+        /// <param name="source"></param>
+        /// <returns></returns>
+        public Boolean MD5CheckSum(string md5Hash, string source)
+        {
+            try
+            {
+                using (var md5 = MD5.Create())
+                {
+                    using (var stream = File.OpenRead(source))
+                    {
+                        string generatedHash = BitConverter.ToString(md5.ComputeHash(stream)).Replace("-", string.Empty).ToLowerInvariant();
+                        if (generatedHash.Equals(md5Hash.ToLowerInvariant()))
+                        {
+                            return true;
+                        }
+                        return false;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Debug.DebugMessage(2, "Error in MD5CheckSum in Utils " + ex.Message);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// To start the installation
+        /// </summary>
+        /// <param name="fileSource"></param>
+        public void RunInstaller(string fileSource)
+        {
+            try
+            {
+                System.Diagnostics.Process.Start(fileSource);
+            }
+
+            catch (Exception ex)
+            {
+                Debug.DebugMessage(2, "Error in RunInstaller in Utils " + ex.Message);
+            }
+
+        }
+
+        public Boolean CheckforNewVersion()
+        {
+            try
+            {
+                Version v1 = new Version(Globals.CurrentAppVersion);
+                Version v2 = new Version(Globals.Manifest.Version);
+                Debug.DebugMessage(3, "Current Version: " + v1 + " Manifest Version: " + v2);
+
+                int result = v1.CompareTo(v2);
+                if (result < 0)
+                {
+                    return true;
+                }
+                else
+                {
+                    return false;
+                }
+            }
+            catch (Exception ex)
+            {
+                Debug.DebugMessage(2, "Error in checkforNewVersion in Utils " + ex.Message);
+                return false;
+            }
+        }
+
+    }
+}
