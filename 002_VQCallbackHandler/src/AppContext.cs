@@ -7,6 +7,7 @@ using System.Linq;
 using System.Net;
 using System.Windows.Forms;
 using VQCallbackHandler.Models;
+using LoginResult = VQCallbackHandler.Models.LoginResult;
 
 namespace VQCallbackHandler
 {
@@ -93,7 +94,12 @@ namespace VQCallbackHandler
                     State = await stateTask;
                     // The browser is opened before the listener starts, so a very fast redirect
                     // can reach a port that is not yet listening.
-                    System.Diagnostics.Process.Start(State.StartUrl);
+                    // Mono's shell execute never reaches the desktop's opener, so on Unix the URL
+                    // goes to xdg-open directly.
+                    if (Environment.OSVersion.Platform == PlatformID.Unix)
+                        System.Diagnostics.Process.Start("xdg-open", State.StartUrl);
+                    else
+                        System.Diagnostics.Process.Start(State.StartUrl);
 
                     listener = new HttpListener();
                     // The prefix must match RedirectUri exactly, including the trailing slash, or

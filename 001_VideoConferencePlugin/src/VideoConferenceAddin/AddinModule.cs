@@ -402,7 +402,7 @@ namespace VideoConferenceAddin
             }
             finally
             {
-                if (item != null)
+                if (item != null && Marshal.IsComObject(item))
                     Marshal.ReleaseComObject(item);
             }
         }
@@ -581,9 +581,9 @@ namespace VideoConferenceAddin
             }
             finally
             {
-                if (currentAppointment != null)
+                if (currentAppointment != null && Marshal.IsComObject(currentAppointment))
                     Marshal.ReleaseComObject(currentAppointment);
-                if (objInspector != null)
+                if (objInspector != null && Marshal.IsComObject(objInspector))
                     Marshal.ReleaseComObject(objInspector);
                 GC.Collect();
                 System.Windows.Forms.Cursor.Current = Cursors.Default;

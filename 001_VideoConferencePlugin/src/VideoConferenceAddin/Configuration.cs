@@ -1147,8 +1147,7 @@ namespace VideoConferenceAddin
                 // Any handler already running is killed first, so only the one started below polls
                 // for this login.
                 KillRunningCallbackHandler();
-                string vqCallBackHandlerLoc = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
-                vqCallBackHandlerLoc = vqCallBackHandlerLoc.Remove(0, 6);
+                string vqCallBackHandlerLoc = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
                 IdentityModelHandler identityModelHandler = new IdentityModelHandler();
                 // The network check is waited on synchronously. In Auto mode a connection issue
                 // skips the browser login and falls back to the username/password fields under the

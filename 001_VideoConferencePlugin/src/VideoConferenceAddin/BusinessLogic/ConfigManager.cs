@@ -1,6 +1,5 @@
 using System;
 using VideoConferenceAddin.VCEntites;
-using VideoConferencePlugin.IED;
 
 
 namespace VideoConferenceAddin.BusinessLogic

@@ -160,7 +160,7 @@ namespace VideoConferenceAddin.BusinessLogic
             }
             finally
             {
-                if (OLCurrentRecipient != null)
+                if (OLCurrentRecipient != null && Marshal.IsComObject(OLCurrentRecipient))
                     Marshal.ReleaseComObject(OLCurrentRecipient);
                 GC.Collect();
             }

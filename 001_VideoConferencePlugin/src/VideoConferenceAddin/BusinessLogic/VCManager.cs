@@ -1,5 +1,6 @@
 using System;
 using Outlook = Microsoft.Office.Interop.Outlook;
+using Word = Microsoft.Office.Interop.Word;
 using System.IO;
 using System.Windows.Forms;
 using Newtonsoft.Json;
@@ -117,11 +118,11 @@ namespace VideoConferenceAddin.BusinessLogic
             }
             finally
             {
-                if (oExchangeUser != null)
+                if (oExchangeUser != null && Marshal.IsComObject(oExchangeUser))
                     Marshal.ReleaseComObject(oExchangeUser);
-                if (oEntry != null)
+                if (oEntry != null && Marshal.IsComObject(oEntry))
                     Marshal.ReleaseComObject(oEntry);
-                if (orecip != null)
+                if (orecip != null && Marshal.IsComObject(orecip))
                     Marshal.ReleaseComObject(orecip);
                 GC.Collect();
 
@@ -160,6 +161,35 @@ namespace VideoConferenceAddin.BusinessLogic
             catch (Exception ex)
             {
                 Debug.DebugMessage(2, "Error in DeleteHTMLFile in VCManager " + ex.Message);
+            }
+        }
+        /// <summary>
+        /// Puts the e-mail template of the user's co-space into the body of the appointment open in
+        /// the active inspector. An appointment has no HTML body, so the template goes in as a file
+        /// inserted into the item's Word editor.
+        /// </summary>
+        public void AddUriReservation()
+        {
+            string fileName = "";
+            try
+            {
+                string uriDetails = Globals.APIManagerObj.GetUriDetails();
+                // GetUriDetails answers "Error" when the session could not be renewed.
+                if (uriDetails != "Error")
+                {
+                    fileName = SaveHTMLFile(uriDetails, "Body");
+                    Outlook.Inspector inspector = Globals.objOutlook.ActiveInspector();
+                    Word.Document wordEditor = (Word.Document)inspector.WordEditor;
+                    wordEditor.Content.InsertFile(fileName);
+                }
+            }
+            catch (Exception ex)
+            {
+                Debug.DebugMessage(2, "Error in AddUriReservation in VCManager " + ex.Message);
+            }
+            finally
+            {
+                DeleteHTMLFile(fileName);
             }
         }
         public void ShowConfigForm(bool showMsgBox)

@@ -9,6 +9,7 @@ using VideoConferencePlugin.Models;
 using IdentityModel.OidcClient;
 using IdentityModel.OidcClient.Results;
 using Newtonsoft.Json;
+using LoginResult = VideoConferencePlugin.Models.LoginResult;
 
 namespace VideoConferencePlugin.BusinessLogic
 {

@@ -45,7 +45,12 @@ namespace VideoConferencePlugin.BusinessLogic
         {
             try
             {
-                System.Diagnostics.Process.Start(fileSource);
+                // Mono's shell execute never reaches the desktop's opener, so on Unix the file
+                // goes to xdg-open directly.
+                if (Environment.OSVersion.Platform == PlatformID.Unix)
+                    System.Diagnostics.Process.Start("xdg-open", fileSource);
+                else
+                    System.Diagnostics.Process.Start(fileSource);
             }
 
             catch (Exception ex)

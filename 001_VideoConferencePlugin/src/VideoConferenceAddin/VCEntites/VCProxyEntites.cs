@@ -1,0 +1,9 @@
+namespace VideoConferenceAddin.VCEntites
+{
+    /// <summary>
+    /// Shape of ProxyDetails.json.
+    /// </summary>
+    public class VCProxyEntites
+    {
+    }
+}
