@@ -30,7 +30,8 @@ namespace VideoConference.Tests
         static readonly string SystemConfigFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "VideoConferencingPlugin", "SystemConfiguration.json");
         protected static readonly string LoginsFile = Path.Combine(AppData, "logins.json");
         protected readonly List<string> Messages = new List<string>();
-        protected DialogResult Answer = DialogResult.OK;
+        /// <summary>Answers to the coming message boxes, in order; OK once they run out.</summary>
+        protected readonly Queue<DialogResult> Answers = new Queue<DialogResult>();
         private readonly System.Windows.Forms.Timer messageBoxes = new System.Windows.Forms.Timer { Interval = 100 };
 
         protected AddinTest()
@@ -53,7 +54,7 @@ namespace VideoConference.Tests
                 foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToArray())
                 {
                     Messages.Add((string)box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(box));
-                    box.DialogResult = Answer;
+                    box.DialogResult = Answers.Count > 0 ? Answers.Dequeue() : DialogResult.OK;
                 }
             };
             messageBoxes.Start();
@@ -138,8 +139,12 @@ namespace VideoConference.Tests
         /// <summary>The LoginResult as the add-in reads it: DPAPI over UTF-16 JSON.</summary>
         protected static JObject Decrypt(string data)
         {
-            byte[] plain = ProtectedData.Unprotect(Convert.FromBase64String(data), null, DataProtectionScope.CurrentUser);
-            return JObject.Parse(Encoding.Unicode.GetString(plain));
+            return JObject.Parse(DecryptText(data));
+        }
+
+        protected static string DecryptText(string data)
+        {
+            return Encoding.Unicode.GetString(ProtectedData.Unprotect(Convert.FromBase64String(data), null, DataProtectionScope.CurrentUser));
         }
 
         protected static string Encrypt(JObject loginResult)

@@ -596,7 +596,7 @@ namespace VideoConferenceAddin
             {
                 if (Globals.Manifest != null)
                 {
-                    if (Globals.Manifest.UpgradModeEnum == Upgradetype.Disabled || Globals.Manifest.UpgradModeEnum == Upgradetype.Optional)
+                    if (Globals.Manifest.UpgradModeEnum == Upgradetype.Mandatory || Globals.Manifest.UpgradModeEnum == Upgradetype.Optional)
                     {
                         BusinessLogic.Debug.DebugMessage(3, "Upgrade Mode:" + Globals.Manifest.UpgradModeEnum.ToString());
                         if (new Utils().CheckforNewVersion())

@@ -1171,7 +1171,7 @@ namespace VideoConferenceAddin
                             Debug.DebugMessage(3, "Run VQCallbackHandler.exe with " + Globals.SystemConfigObj.IdentityAuthorityUri);
                             // String.Join with a single value returns that value unchanged, so the
                             // identity authority URI is passed as the handler's only argument.
-                            Process.Start(vqCallBackHandlerLoc + "\\VQCallbackHandler.exe", String.Join(" ", Globals.SystemConfigObj.IdentityAuthorityUri));
+                            Process.Start(Path.Combine(vqCallBackHandlerLoc, "VQCallbackHandler.exe"), String.Join(" ", Globals.SystemConfigObj.IdentityAuthorityUri));
                             lblSSOLoginInfo.Text = "Please check your browser to continue login";
                             picLoader.Visible = false;
                             loaderOfConfig.Visible = true;

@@ -512,8 +512,9 @@ namespace VideoConferenceAddin.BusinessLogic
                 var request = new RestRequest("", Method.GET);
                 request.AddHeader("Accept", "application/octet-stream");
 
-                string root = @"C:\Temp";
-                string subdir = @"C:\Temp\VQPlugin";
+                // Unix has no C: drive; the system's temp folder stands in for C:\Temp there.
+                string root = Environment.OSVersion.Platform == PlatformID.Unix ? Path.GetTempPath().TrimEnd('/') : @"C:\Temp";
+                string subdir = root + @"\VQPlugin";
                 // If directory does not exist, create it. 
 
                 if (!Directory.Exists(root))

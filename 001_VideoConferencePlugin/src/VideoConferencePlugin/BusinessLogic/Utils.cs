@@ -46,9 +46,9 @@ namespace VideoConferencePlugin.BusinessLogic
             try
             {
                 // Mono's shell execute never reaches the desktop's opener, so on Unix the file
-                // goes to xdg-open directly.
+                // goes to xdg-open directly, as one quoted argument with Unix separators.
                 if (Environment.OSVersion.Platform == PlatformID.Unix)
-                    System.Diagnostics.Process.Start("xdg-open", fileSource);
+                    System.Diagnostics.Process.Start("xdg-open", "\"" + fileSource.Replace('\\', '/') + "\"");
                 else
                     System.Diagnostics.Process.Start(fileSource);
             }

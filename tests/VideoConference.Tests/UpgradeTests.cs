@@ -1,0 +1,65 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using AddinExpress.MSO;
+using OutlookStandIn;
+using VideoConferenceAddin;
+using VideoConferencePlugin.Presentation;
+using Xunit;
+
+namespace VideoConference.Tests
+{
+    public class UpgradeTests : AddinTest
+    {
+        static OutlookApplication StartWithManifest(string version, string upgradeMode)
+        {
+            SystemConfig();
+            ChangeServer(s =>
+            {
+                s["Manifest"]["AuthenticationMode"] = "AuthenticationMode.Legacy";
+                s["Manifest"]["Version"] = version;
+                s["Manifest"]["UpgradeMode"] = upgradeMode;
+            });
+            return StartOutlook();
+        }
+
+        static void ClickConfiguration(OutlookApplication outlook)
+        {
+            outlook.Click(outlook.Ribbon(ADXRibbons.msrOutlookExplorer).Single().First());
+        }
+
+        [Fact]
+        public void NewerVersionIsDownloadedAndItsInstallerStarted()
+        {
+            string log = Environment.GetEnvironmentVariable("XDG_OPEN_LOG");
+            File.Delete(log);
+            OutlookApplication outlook = StartWithManifest("9.9.9", "UpgradeMode.Optional");
+
+            ClickConfiguration(outlook);
+            WaitFor(() => File.Exists(log));
+
+            Assert.Equal(new[] { "Please upgrade to the latest version 9.9.9 . Do you want to upgrade now ?" }, Messages);
+            string installer = File.ReadAllText(log).Split(new[] { " open " }, StringSplitOptions.None).Last().Trim();
+            Assert.EndsWith("VideoConferencePluginSetup.msi", installer);
+            Assert.Equal("Video conference plugin installer 9.9.9\n", File.ReadAllText(installer));
+            Assert.Null(OpenForm<DownloadProgress>());
+            Assert.Null(OpenForm<Configuration>());
+        }
+
+        [Fact]
+        public void DeclinedOrDisabledUpgradeGoesOnToConfiguration()
+        {
+            Answers.Enqueue(DialogResult.Cancel);
+            ClickConfiguration(StartWithManifest("9.9.9", "UpgradeMode.Optional"));
+            Assert.Equal("You have chosen not to upgrade.", Messages.Last());
+            Assert.NotNull(OpenForm<Configuration>());
+            OpenForm<Configuration>().Close();
+            Messages.Clear();
+
+            ClickConfiguration(StartWithManifest("9.9.9", "UpgradeMode.Disabled"));
+            Assert.Empty(Messages);
+            Assert.NotNull(OpenForm<Configuration>());
+        }
+    }
+}
