@@ -118,14 +118,14 @@ namespace OutlookStandIn
     {
         private readonly OutlookApplication app;
         private readonly string organizer;
-        private readonly FlowLayoutPanel ribbon = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 90 };
+        private readonly FlowLayoutPanel ribbon = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 90, WrapContents = false };
 
         public MainWindow(OutlookApplication app, string organizer)
         {
             this.app = app;
             this.organizer = organizer;
             Text = "Outlook (stand-in) - " + app.Name + " - " + app.Version;
-            Width = 640;
+            Width = 800;
             Height = 240;
             Controls.Add(ribbon);
             Load += (sender, e) => ShowRibbon();
@@ -146,7 +146,7 @@ namespace OutlookStandIn
         private void OpenAppointment()
         {
             AppointmentInspector inspector = app.OpenAppointment(organizer);
-            Form window = new Form { Text = "Appointment - organizer " + organizer, Width = 640, Height = 480 };
+            Form window = new Form { Text = "Appointment - organizer " + organizer, Width = 640, Height = 480, StartPosition = FormStartPosition.Manual, Location = new System.Drawing.Point(40, 260) };
             TextBox body = new TextBox { Multiline = true, ReadOnly = true, Dock = DockStyle.Fill, ScrollBars = ScrollBars.Vertical };
             FlowLayoutPanel bar = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 90 };
             foreach (IGrouping<ADXRibbonGroup, ADXRibbonButton> group in app.Ribbon(ADXRibbons.msrOutlookAppointment))
