@@ -37,7 +37,7 @@ namespace VideoConference.Tests
 
             JObject logins = Logins;
             Assert.Equal("alex", (string)logins["UserName"]);
-            Assert.Equal("Secret-1", DecryptText((string)logins["Password"]));
+            Assert.Equal("Secret-1", new VideoConferenceAddin.BusinessLogic.EnDecrypt().Decrypt((string)logins["Password"]));
             Assert.Equal("https://localhost:" + ServerSettings["ConferenceManagerPort"], (string)logins["URL"]);
             Assert.Equal("1", (string)logins["Revision"]);
             Assert.Equal("cs-100", (string)logins["CoSpaceId"]);

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Security.Cryptography;
-using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using Newtonsoft.Json;
@@ -136,21 +134,15 @@ namespace VideoConference.Tests
             File.WriteAllText(LoginsFile, logins.ToString());
         }
 
-        /// <summary>The LoginResult as the add-in reads it: DPAPI over UTF-16 JSON.</summary>
+        /// <summary>The LoginResult as the add-in reads it.</summary>
         protected static JObject Decrypt(string data)
         {
-            return JObject.Parse(DecryptText(data));
-        }
-
-        protected static string DecryptText(string data)
-        {
-            return Encoding.Unicode.GetString(ProtectedData.Unprotect(Convert.FromBase64String(data), null, DataProtectionScope.CurrentUser));
+            return JObject.Parse(new EnDecrypt().Decrypt(data));
         }
 
         protected static string Encrypt(JObject loginResult)
         {
-            byte[] data = Encoding.Unicode.GetBytes(loginResult.ToString(Formatting.None));
-            return Convert.ToBase64String(ProtectedData.Protect(data, null, DataProtectionScope.CurrentUser));
+            return new EnDecrypt().Encrypt(loginResult.ToString(Formatting.None));
         }
 
         /// <summary>Runs VQCallbackHandler.exe from the add-in's folder, as the add-in does.</summary>
