@@ -82,8 +82,7 @@ namespace VideoConference.Tests
             SystemConfig();
             ChangeServer(s => s["Manifest"]["AuthenticationMode"] = "AuthenticationMode.Legacy");
             OutlookApplication outlook = StartOutlook();
-            outlook.Click(outlook.Ribbon(ADXRibbons.msrOutlookExplorer).Single().First());
-            Configuration configuration = OpenForm<Configuration>();
+            Configuration configuration = OpenConfiguration(outlook);
             Find<TextBox>(configuration, "txtusername").Text = "alex";
             Find<TextBox>(configuration, "txtpassword").Text = "Secret-1";
             Find<Button>(configuration, "btnLogin").PerformClick();

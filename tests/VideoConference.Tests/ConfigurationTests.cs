@@ -13,12 +13,6 @@ namespace VideoConference.Tests
 {
     public class ConfigurationTests : AddinTest
     {
-        static Configuration OpenConfiguration(OutlookApplication outlook)
-        {
-            outlook.Click(outlook.Ribbon(ADXRibbons.msrOutlookExplorer).Single().First());
-            return OpenForm<Configuration>();
-        }
-
         static string LegacyLogin(string user, string password)
         {
             SystemConfig();

@@ -104,6 +104,13 @@ namespace VideoConference.Tests
             return outlook;
         }
 
+        /// <summary>Clicks the explorer ribbon's Configuration button; the window it opened, if any.</summary>
+        protected static VideoConferenceAddin.Configuration OpenConfiguration(OutlookApplication outlook)
+        {
+            outlook.Click(outlook.Ribbon(AddinExpress.MSO.ADXRibbons.msrOutlookExplorer).Single().First());
+            return OpenForm<VideoConferenceAddin.Configuration>();
+        }
+
         /// <summary>Lets the message loop run until the condition holds.</summary>
         protected static void WaitFor(Func<bool> condition, int seconds = 30)
         {

@@ -24,11 +24,6 @@ namespace VideoConference.Tests
             return StartOutlook();
         }
 
-        static void ClickConfiguration(OutlookApplication outlook)
-        {
-            outlook.Click(outlook.Ribbon(ADXRibbons.msrOutlookExplorer).Single().First());
-        }
-
         [Fact]
         public void NewerVersionIsDownloadedAndItsInstallerStarted()
         {
@@ -36,7 +31,7 @@ namespace VideoConference.Tests
             File.Delete(log);
             OutlookApplication outlook = StartWithManifest("9.9.9", "UpgradeMode.Optional");
 
-            ClickConfiguration(outlook);
+            OpenConfiguration(outlook);
             WaitFor(() => File.Exists(log));
 
             Assert.Equal(new[] { "Please upgrade to the latest version 9.9.9 . Do you want to upgrade now ?" }, Messages);
@@ -51,13 +46,13 @@ namespace VideoConference.Tests
         public void DeclinedOrDisabledUpgradeGoesOnToConfiguration()
         {
             Answers.Enqueue(DialogResult.Cancel);
-            ClickConfiguration(StartWithManifest("9.9.9", "UpgradeMode.Optional"));
+            OpenConfiguration(StartWithManifest("9.9.9", "UpgradeMode.Optional"));
             Assert.Equal("You have chosen not to upgrade.", Messages.Last());
             Assert.NotNull(OpenForm<Configuration>());
             OpenForm<Configuration>().Close();
             Messages.Clear();
 
-            ClickConfiguration(StartWithManifest("9.9.9", "UpgradeMode.Disabled"));
+            OpenConfiguration(StartWithManifest("9.9.9", "UpgradeMode.Disabled"));
             Assert.Empty(Messages);
             Assert.NotNull(OpenForm<Configuration>());
         }
