@@ -58,12 +58,16 @@ namespace VQCallbackHandler
                 HttpListener listener = null;
 
                 int portInUse = 0;
-                // Nothing in the try can throw, so the first port in the list is always chosen and
-                // the catch never runs.
+                // The first port that a listener can start on is chosen; one that another program
+                // holds throws, and the next is tried.
                 foreach (int port in portsCanUse)
                 {
                     try
                     {
+                        listener = new HttpListener();
+                        listener.Prefixes.Add("http://localhost:" + port.ToString() + "/callback/");
+                        listener.Start();
+                        listener.Close();
                         portInUse = port;
                         break;
                     }
@@ -72,7 +76,7 @@ namespace VQCallbackHandler
                         Debug.DebugMessage(2, "Error in CreateOidClient when selecting open port:AppContext " + httpListenerException.Message);
                     }
                 }
-                // Only zero when the list is empty, since every listed port is non-zero.
+                // Zero when every listed port is taken.
                 if (portInUse != 0)
                 {
                     RedirectUri = "http://localhost:" + portInUse.ToString() + "/callback/";
@@ -196,9 +200,6 @@ namespace VQCallbackHandler
                                 </div>
                         </html>
                             ";
-                        // Exits before the page below is written, so the browser gets no body for
-                        // this request.
-                        System.Environment.Exit(0);
                     }
 
 
@@ -219,6 +220,11 @@ namespace VQCallbackHandler
                     IAsyncResult result2 = listener.BeginGetContext(new AsyncCallback(ListnerCallback), listener);
                     result2.AsyncWaitHandle.WaitOne();
                 }
+                else if (!checkCharQuestionExist.Contains('?'))
+                {
+                    // The error page has been written; the process ends.
+                    System.Environment.Exit(0);
+                }
             }
             catch (Exception ex)
             {
@@ -229,20 +235,16 @@ namespace VQCallbackHandler
 
         /// <summary>
         /// Async void: the caller cannot wait for it, and it ends the process through
-        /// SaveLoginDetailsFromCallBack on success.
+        /// SaveLoginDetailsFromCallBack, whether the sign-in succeeded or failed.
         /// </summary>
         public async void GetRefreshTokenAsync(string data)
         {
             try
             {
                 var loginResult = await Client.ProcessResponseAsync(data, State);
-                // Flattens claim values from all identities in order; the name is then taken by
-                // position, not by claim type.
-                var flattened = loginResult.User.Identities.Select(i => i.Claims).Select(x => x.Select(y => y.Value)).SelectMany(s => s);
-                // Relies on the given name being the seventh claim value and the surname the
-                // eighth; with fewer values ElementAt throws and nothing is saved.
-                string givenName = flattened.ElementAt(6);
-                string surName = flattened.ElementAt(7);
+                // The name is taken by claim type; a result with an error has no user and no name.
+                string givenName = loginResult.User?.FindFirst("given_name")?.Value;
+                string surName = loginResult.User?.FindFirst("family_name")?.Value;
                 LoginResult loginResultObj = new LoginResult();
                 loginResultObj.AccessToken = loginResult.AccessToken;
                 loginResultObj.AccessTokenExpiration = loginResult.AccessTokenExpiration.ToString();
@@ -270,7 +272,14 @@ namespace VQCallbackHandler
             }
             catch (Exception ex)
             {
+                // As in CreateOidClient, the failure is saved as an error result, so the add-in stops
+                // waiting, and the process ends.
                 Debug.DebugMessage(3, "Error in GetRefreshTokenAsync :AppContext " + ex.Message);
+                LoginResult loginResultObj = new LoginResult();
+                loginResultObj.Error = "Connection Issue";
+                LoginDetails loginDetails = new LoginDetails();
+                loginDetails.LoginResult = EncryptClass.Encrypt(JsonConvert.SerializeObject(loginResultObj));
+                SaveLoginDetailsFromCallBack(loginDetails);
             }
         }
 
@@ -292,6 +301,7 @@ namespace VQCallbackHandler
             catch (Exception ex)
             {
                 Debug.DebugMessage(3, "Error in SaveLoginDetailsFromCallBack :AppContext " + ex.Message);
+                System.Environment.Exit(0);
             }
 
         }

@@ -36,6 +36,7 @@ namespace VQCallbackHandler
                 }
                 else
                 {
+                    loginDetails.Password = null;
                     SaveUserConfig(loginDetails);
                 }
             }

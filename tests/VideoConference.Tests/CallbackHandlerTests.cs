@@ -26,6 +26,22 @@ namespace VideoConference.Tests
         }
 
         [Fact]
+        public void ProfileWithoutEmailOrWithoutAccountStillAnswersTheAddin()
+        {
+            // The name comes from its claims, whichever claims come before it.
+            ChangeServer(s => ((JObject)s["Users"][0]).Remove("Email"));
+            RunHandler("http://localhost:" + ServerSettings["IdentityAuthorityPort"]);
+            Assert.Equal("Alex Example", (string)Logins["UserName"]);
+
+            // The authority signs in a user it has no profile for: the error is stored.
+            ChangeServer(s => s["SignInUser"] = "nobody");
+            RunHandler("http://localhost:" + ServerSettings["IdentityAuthorityPort"]);
+            JObject result = Decrypt((string)Logins["LoginResult"]);
+            Assert.StartsWith("Error contacting userinfo endpoint", (string)result["Error"]);
+            Assert.Null((string)result["AccessToken"]);
+        }
+
+        [Fact]
         public void UnreachableAuthorityStoresAConnectionIssue()
         {
             RunHandler("http://localhost:9");

@@ -13,9 +13,9 @@ namespace VideoConference.Tests
 {
     public class ConfigurationTests : AddinTest
     {
-        static string LegacyLogin(string user, string password)
+        static string LegacyLogin(string user, string password, Action<JObject> config = null)
         {
-            SystemConfig();
+            SystemConfig(config);
             ChangeServer(s => s["Manifest"]["AuthenticationMode"] = "AuthenticationMode.Legacy");
             Configuration configuration = OpenConfiguration(StartOutlook());
             Find<TextBox>(configuration, "txtusername").Text = user;
@@ -35,6 +35,14 @@ namespace VideoConference.Tests
             Assert.Equal("https://localhost:" + ServerSettings["ConferenceManagerPort"], (string)logins["URL"]);
             Assert.Equal("1", (string)logins["Revision"]);
             Assert.Equal("cs-100", (string)logins["CoSpaceId"]);
+        }
+
+        [Fact]
+        public void LegacySignInReachesAPlainHttpAddressOverHttps()
+        {
+            string port = (string)ServerSettings["ConferenceManagerPort"];
+            Assert.Equal("You have successfully logged in", LegacyLogin("alex", "Secret-1", c => c["ConferenceManagerUri"] = "http://localhost:" + port));
+            Assert.Equal("https://localhost:" + port, (string)Logins["URL"]);
         }
 
         [Fact]
@@ -79,15 +87,23 @@ namespace VideoConference.Tests
         }
 
         [Fact]
-        public void SingleSignOnWithoutAnAuthorityExplainsOrFallsBack()
+        public void SingleSignOnInAutoModeOrWithoutAnAuthority()
         {
             SystemConfig(c => c["IdentityAuthorityUri"] = "");
             Configuration configuration = OpenConfiguration(StartOutlook());
             Assert.StartsWith("IdentityAuthorityUri parameter", Find<Label>(configuration, "lblSSOLoginInfo").Text);
             configuration.Close();
 
-            SystemConfig(c => c["IdentityAuthorityUri"] = "http://localhost:9");
+            // Auto mode: no Logout while the browser sign-in is pending.
+            SystemConfig();
             ChangeServer(s => s["Manifest"]["AuthenticationMode"] = "AuthenticationMode.Auto");
+            configuration = OpenConfiguration(StartOutlook());
+            Assert.Equal("Please check your browser to continue login", Find<Label>(configuration, "lblSSOLoginInfo").Text);
+            Assert.False(Find<Button>(configuration, "btnLogout").Visible);
+            WaitFor(() => configuration.IsDisposed);
+
+            File.Delete(LoginsFile);
+            SystemConfig(c => c["IdentityAuthorityUri"] = "http://localhost:9");
             configuration = OpenConfiguration(StartOutlook());
             Assert.False(Find<Panel>(configuration, "pnlSsoLogin").Visible);
             Assert.True(Find<TextBox>(configuration, "txtusername").Visible);

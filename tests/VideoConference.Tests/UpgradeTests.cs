@@ -12,7 +12,7 @@ namespace VideoConference.Tests
 {
     public class UpgradeTests : AddinTest
     {
-        static OutlookApplication StartWithManifest(string version, string upgradeMode)
+        static OutlookApplication StartWithManifest(string version, string upgradeMode, string hash = "")
         {
             SystemConfig();
             ChangeServer(s =>
@@ -20,6 +20,7 @@ namespace VideoConference.Tests
                 s["Manifest"]["AuthenticationMode"] = "AuthenticationMode.Legacy";
                 s["Manifest"]["Version"] = version;
                 s["Manifest"]["UpgradeMode"] = upgradeMode;
+                s["Manifest"]["Hash"] = hash;
             });
             return StartOutlook();
         }
@@ -43,7 +44,20 @@ namespace VideoConference.Tests
         }
 
         [Fact]
-        public void DeclinedOrDisabledUpgradeGoesOnToConfiguration()
+        public void InstallerThatDoesNotMatchTheManifestHashIsDeletedAndNotStarted()
+        {
+            string log = Environment.GetEnvironmentVariable("XDG_OPEN_LOG");
+            File.Delete(log);
+            OpenConfiguration(StartWithManifest("9.9.9", "UpgradeMode.Optional", "0123456789abcdef0123456789abcdef"));
+            WaitFor(() => Messages.Count == 2);
+
+            Assert.Equal("Installer file has been changed. Cannot do the upgrade. Please, contact support", Messages.Last());
+            Assert.False(File.Exists(Path.Combine(Path.GetTempPath(), "VQPlugin", "VideoConferencePluginSetup.msi")));
+            Assert.False(File.Exists(log));
+        }
+
+        [Fact]
+        public void DeclinedOrDisabledUpgradeGoesOnToConfigurationUnlessMandatory()
         {
             Answers.Enqueue(DialogResult.Cancel);
             OpenConfiguration(StartWithManifest("9.9.9", "UpgradeMode.Optional"));
@@ -55,6 +69,13 @@ namespace VideoConference.Tests
             OpenConfiguration(StartWithManifest("9.9.9", "UpgradeMode.Disabled"));
             Assert.Empty(Messages);
             Assert.NotNull(OpenForm<Configuration>());
+            OpenForm<Configuration>().Close();
+
+            // A declined mandatory upgrade does not go on.
+            Answers.Enqueue(DialogResult.Cancel);
+            OpenConfiguration(StartWithManifest("9.9.9", "UpgradeMode.Mandatory"));
+            Assert.Equal("You have chosen not to upgrade.The plug-in will now exit.", Messages.Last());
+            Assert.Null(OpenForm<Configuration>());
         }
     }
 }

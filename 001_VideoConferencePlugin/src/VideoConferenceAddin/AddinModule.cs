@@ -667,7 +667,7 @@ namespace VideoConferenceAddin
                     downloadProgress.Close();
                     if (!String.IsNullOrEmpty(fileLocation))
                     {
-                        bool isNotModified = true;
+                        bool isNotModified = objUtils.MD5CheckSum(Globals.Manifest.Hash, fileLocation);
                         if (isNotModified)
                         {
                             BusinessLogic.Debug.DebugMessage(3, "MSI has not changed");

@@ -22,6 +22,7 @@ namespace VideoConferenceAddin
         /// </summary>
         EnDecrypt ObjEnDecrypt = new EnDecrypt();
         VCJsonConfig ObjJsonConfig = new VCJsonConfig();
+        bool isDpiLayoutChanged = false;
         /// <summary>
         /// Configuration form
         /// </summary>
@@ -181,10 +182,9 @@ namespace VideoConferenceAddin
                         StartCallBackHandler(true);
 
                     }
-                    // StartCallBackHandler contains no await, so it runs to the end before this
-                    // line. This assignment therefore replaces the Visible = false it sets on the
-                    // logout button.
-                    btnLogout.Visible = true;
+                    // Logout is offered only for a stored token; a pending browser login keeps it
+                    // hidden, as StartCallBackHandler left it.
+                    btnLogout.Visible = isAccessToken;
                 }
                 else
                 {
@@ -484,6 +484,10 @@ namespace VideoConferenceAddin
         {
             try
             {
+                // The offsets are added to the controls' current places, so they are added once.
+                if (isDpiLayoutChanged)
+                    return;
+                isDpiLayoutChanged = Globals.DPI != 100;
                 // Positions are captured once before any helper moves the controls, so each helper
                 // computes from the same starting point.
                 int currentUNX = txtusername.Location.X;
@@ -847,7 +851,7 @@ namespace VideoConferenceAddin
         /// <summary>
         /// A timer  which will be check for access token in the validate json to go forward in configuration
         /// </summary>
-        private void timerForCheckLogin_Tick(object sender, EventArgs e)
+        private async void timerForCheckLogin_Tick(object sender, EventArgs e)
         {
             try
             {
@@ -857,11 +861,11 @@ namespace VideoConferenceAddin
                 {
                     if (!string.IsNullOrWhiteSpace(loginresult.AccessToken))
                     {
-                        IdentityModelHandler identityManager = new IdentityModelHandler();                       
-                        identityManager.CheckConnectionAndSaveCoSpaceIdForSSO();
-                        // Stop the timer before closing so no further tick reads the login result
-                        // after the form is gone.
+                        // Stop the timer first so no further tick reads the login result while the
+                        // co-space id is saved or after the form is gone.
                         timerForCheckLogin.Stop();
+                        IdentityModelHandler identityManager = new IdentityModelHandler();                       
+                        await identityManager.CheckConnectionAndSaveCoSpaceIdForSSO();
                         Close();
                         Globals.LoggedInMode = Authenticationtype.IdentityServer;
                     }
@@ -930,8 +934,8 @@ namespace VideoConferenceAddin
                 else
                 {
                     ProcessConfiguration(false);
-                    // The DPI helpers add offsets to the controls' current positions and sizes, so
-                    // each call moves controls again from wherever they are now.
+                    // The DPI helpers add offsets to the controls' current positions and sizes;
+                    // ChangeUIAccordingToDPI adds them only once for this form.
                     ChangeUIAccordingToDPI();
                 }
             }

@@ -358,7 +358,7 @@ namespace VideoConferenceAddin.BusinessLogic
                     if (Globals.LoggedInMode == Authenticationtype.Legacy)
                     {
                         var encrypt = new EnDecrypt();
-                        var pass = encrypt.Decrypt(userFile.Password.Trim());
+                        var pass = encrypt.Decrypt(userFile.Password?.Trim());
                         Globals.APIManagerObj = new APIManager();
                         Globals.APIManagerObj.Login(userFile.UserName, pass, false);
                     }
@@ -593,6 +593,9 @@ namespace VideoConferenceAddin.BusinessLogic
             string link = BaseURL;
             if (!link.ToLower().StartsWith("https"))
             {
+                // A plain http scheme gives way to https rather than getting a second scheme.
+                if (link.ToLower().StartsWith("http://"))
+                    link = link.Substring(7);
                 link = "https://" + link;
             }
             return link;

@@ -399,6 +399,9 @@ namespace VideoConferenceAddin.BusinessLogic
             {
                 if (!strtemp.ToLower().StartsWith("https"))
                 {
+                    // A plain http scheme gives way to https rather than getting a second scheme.
+                    if (strtemp.ToLower().StartsWith("http://"))
+                        strtemp = strtemp.Substring(7);
                     strtemp = "https://" + strtemp;
                 }
             }

@@ -10,11 +10,12 @@ namespace VideoConferencePlugin.BusinessLogic
         {
             try
             {
-                System.Drawing.Graphics graphics = form.CreateGraphics();
+                using (System.Drawing.Graphics graphics = form.CreateGraphics())
+                {
+                    Single DPIValueX = graphics.DpiX;
 
-                Single DPIValueX = graphics.DpiX;
-
-                Globals.DPI = GetDPIScaling(DPIValueX);
+                    Globals.DPI = GetDPIScaling(DPIValueX);
+                }
 
             }
             catch (Exception ex)

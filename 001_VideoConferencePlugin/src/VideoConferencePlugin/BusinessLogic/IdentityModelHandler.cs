@@ -103,7 +103,8 @@ namespace VideoConferencePlugin.BusinessLogic
                     if (!userDet.IsError)
                     {
                         var claimObj = userDet.Claims.Where(x => x.Type == "default_uri_reservation_id").FirstOrDefault();
-                        string coSpaceId = claimObj.Value;
+                        // Without the claim the user has no co-space, which is "-1" as in GetCoSpaceId.
+                        string coSpaceId = claimObj != null ? claimObj.Value : "-1";
                         Globals.CoSpaceId = coSpaceId;
                         var jsonConfigSA = new VCJsonConfig();
                         jsonConfigSA.SaveUserConfig(loginFile);
