@@ -412,8 +412,9 @@ namespace VideoConferenceAddin
         /// </summary>
         private void HideUrl()
         {
-            // Without a system config the URL box stays visible even when it holds text.
-            if (Globals.SystemConfigObj == null)
+            // Without a system config the URL box stays visible even when it holds text. Once the
+            // DPI layout is made (see ChangeUIAccordingToDPI), the sizes set below would undo it.
+            if (Globals.SystemConfigObj == null || isDpiLayoutChanged)
                 return;
 
             if (!string.IsNullOrEmpty(txturl.Text))
