@@ -39,7 +39,7 @@ namespace VideoConferenceAddin
         //Outlook Explorer ribbon button
         private ADXRibbonButton adxRibBtnConfiguration;
 
-        private ADXRibbonButton adxRibbonButton1;
+        private ADXRibbonButton adxRibBtnAbout;
 
 
         //Outlook Inspector  ribbon tab
@@ -58,7 +58,7 @@ namespace VideoConferenceAddin
         private ADXCommandBarButton adxCmdBarBtnConfiguration;
         private ADXCommandBarButton adxCmdBarBtnAbout;
 
-        VCJsonConfig _vcloginentities = new VCJsonConfig();
+        VCJsonConfig _vcjsonconfig = new VCJsonConfig();
         public AddinModule()
         {
             Application.EnableVisualStyles();
@@ -152,7 +152,7 @@ namespace VideoConferenceAddin
         }
 
 
-        private void adxRibbonButton1_OnClick(object sender, IRibbonControl control, bool pressed)
+        private void adxRibBtnAbout_OnClick(object sender, IRibbonControl control, bool pressed)
         {
             ShowAboutUs();
         }
@@ -201,7 +201,7 @@ namespace VideoConferenceAddin
                 DetermineAuthandUpgradeMode();
 
 
-                if (Convert.ToInt32(Globals.objOutlook.Version.ToString().Split('.')[0]) > 13)
+                if (Convert.ToInt32(Globals.objOutlook.Version.Split('.')[0]) > 13)
                     this.adxOlExplCmdBarVQ.UseForRibbon = false;
             }
             catch (Exception ex)
@@ -377,7 +377,7 @@ namespace VideoConferenceAddin
                         bool bIsOrganiser = true;
                         if (Globals.OLCurrentUser != null && objOrganizer != null)
                         {
-                            bIsOrganiser = olCurrentUser.Equals(objOrganizer.ToString());
+                            bIsOrganiser = olCurrentUser.Equals(objOrganizer);
                         }
 
                         if (bIsOrganiser)
@@ -464,7 +464,7 @@ namespace VideoConferenceAddin
             }
             catch (Exception ex)
             {
-                BusinessLogic.Debug.DebugMessage(2, "Error in adxRibbonButton1_OnClick in AddinModule " + ex.Message);
+                BusinessLogic.Debug.DebugMessage(2, "Error in adxRibBtnAbout_OnClick in AddinModule " + ex.Message);
             }
         }
 
@@ -491,8 +491,8 @@ namespace VideoConferenceAddin
 
                 adxRibBtnConfiguration.ImageList = imgList;
                 adxRibBtnConfiguration.Image = 0;
-                adxRibbonButton1.ImageList = smallImgList;//16px
-                adxRibbonButton1.Image = 0;
+                adxRibBtnAbout.ImageList = smallImgList;//16px
+                adxRibBtnAbout.Image = 0;
                 adxRibBtnAddVideoConf.ImageList = imgList;//32px
                 adxRibBtnAddVideoConf.Image = 2;
                 adxCmdBarBtnAbout.ImageList = smallImgList;
@@ -550,8 +550,7 @@ namespace VideoConferenceAddin
                             }
                             else
                             {
-                                VCManager obj = new VCManager();
-                                obj.ShowConfigForm(true);
+                                objCallManager.ShowConfigForm(true);
                             }
                         }
                         else
@@ -562,8 +561,7 @@ namespace VideoConferenceAddin
                             {
                                 if (Globals.SystemConfigObj == null || Globals.ConfigObj == null)
                                 {
-                                    VCManager objj = new VCManager();
-                                    objj.ShowConfigForm(true);
+                                    objCallManager.ShowConfigForm(true);
                                 }
                             }
                             else
@@ -641,8 +639,8 @@ namespace VideoConferenceAddin
         }
         private void ShowConfigForm()
         {
-            VCManager objj = new VCManager();
-            objj.ShowConfigForm(false);
+            VCManager objCallManager = new VCManager();
+            objCallManager.ShowConfigForm(false);
             Globals.ShowUpdatepopUp = false;
         }
         private async Task NewVersionProcess(Upgradetype upgradeMode, bool isconfigForm)
@@ -746,7 +744,7 @@ namespace VideoConferenceAddin
             this.adxRibGrpMain = new ADXRibbonGroup(this.components);
             this.adxRibBtnConfiguration = new ADXRibbonButton(this.components);
             this.imageList1 = new System.Windows.Forms.ImageList(this.components);
-            this.adxRibbonButton1 = new ADXRibbonButton(this.components);
+            this.adxRibBtnAbout = new ADXRibbonButton(this.components);
             this.imageList2 = new System.Windows.Forms.ImageList(this.components);
             this.adxRbnTabInsp = new ADXRibbonTab(this.components);
             this.adxRibGrpInsp = new ADXRibbonGroup(this.components);
@@ -768,7 +766,7 @@ namespace VideoConferenceAddin
             // 
             this.adxRibGrpMain.Caption = "AM Scheduler Plugin";
             this.adxRibGrpMain.Controls.Add(this.adxRibBtnConfiguration);
-            this.adxRibGrpMain.Controls.Add(this.adxRibbonButton1);
+            this.adxRibGrpMain.Controls.Add(this.adxRibBtnAbout);
             this.adxRibGrpMain.Id = "adxRibbonGroup_e7df3fc249474d108b4d09e716856b3f";
             this.adxRibGrpMain.ImageTransparentColor = System.Drawing.Color.Transparent;
             this.adxRibGrpMain.Ribbons = ADXRibbons.msrOutlookExplorer;
@@ -795,15 +793,15 @@ namespace VideoConferenceAddin
             this.imageList1.Images.SetKeyName(4, "1400252391_Retweet.png");
             this.imageList1.Images.SetKeyName(5, "VQ_logo_blue_square-32x32.png");
             // 
-            // adxRibbonButton1
+            // adxRibBtnAbout
             // 
-            this.adxRibbonButton1.Caption = "About";
-            this.adxRibbonButton1.Id = "adxRibbonButton_6036a08ff6f14e4587a2a5d104b0da5d";
-            this.adxRibbonButton1.Image = 0;
-            this.adxRibbonButton1.ImageList = this.imageList2;
-            this.adxRibbonButton1.ImageTransparentColor = System.Drawing.Color.Transparent;
-            this.adxRibbonButton1.Ribbons = ADXRibbons.msrOutlookExplorer;
-            this.adxRibbonButton1.OnClick += new ADXRibbonOnAction_EventHandler(this.adxRibbonButton1_OnClick);
+            this.adxRibBtnAbout.Caption = "About";
+            this.adxRibBtnAbout.Id = "adxRibbonButton_6036a08ff6f14e4587a2a5d104b0da5d";
+            this.adxRibBtnAbout.Image = 0;
+            this.adxRibBtnAbout.ImageList = this.imageList2;
+            this.adxRibBtnAbout.ImageTransparentColor = System.Drawing.Color.Transparent;
+            this.adxRibBtnAbout.Ribbons = ADXRibbons.msrOutlookExplorer;
+            this.adxRibBtnAbout.OnClick += new ADXRibbonOnAction_EventHandler(this.adxRibBtnAbout_OnClick);
             // 
             // imageList2
             // 

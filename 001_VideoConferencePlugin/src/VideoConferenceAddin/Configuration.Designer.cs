@@ -82,7 +82,7 @@ namespace VideoConferenceAddin
             this.txtusername.Name = "txtusername";
             this.txtusername.Size = new System.Drawing.Size(293, 21);
             this.txtusername.TabIndex = 4;
-            this.txtusername.TextChanged += new System.EventHandler(this.textBox2_TextChanged);
+            this.txtusername.TextChanged += new System.EventHandler(this.txtusername_TextChanged);
             // 
             // txtpassword
             // 

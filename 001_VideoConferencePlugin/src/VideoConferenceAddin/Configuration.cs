@@ -214,7 +214,7 @@ namespace VideoConferenceAddin
         /// <summary>
         /// Change error label messsage until action made in a text box
         /// </summary>
-        private void textBox2_TextChanged(object sender, EventArgs e)
+        private void txtusername_TextChanged(object sender, EventArgs e)
         {
 
             lblError.Text = string.Empty;
@@ -316,9 +316,9 @@ namespace VideoConferenceAddin
                     this.Width = Globals.formWidth;
 
             }
-            catch (Exception ax)
+            catch (Exception ex)
             {
-                Debug.DebugMessage(2, "Error in UseNonWinAuthForm in Configuration " + ax.Message);
+                Debug.DebugMessage(2, "Error in UseNonWinAuthForm in Configuration " + ex.Message);
             }
         }
         /// <summary>
@@ -821,9 +821,9 @@ namespace VideoConferenceAddin
                     this.Close();
                 }
             }
-            catch (Exception exix)
+            catch (Exception ex)
             {
-                Debug.DebugMessage(2, "Error while logged out in btnLogout_Click - " + exix.Message);
+                Debug.DebugMessage(2, "Error while logged out in btnLogout_Click - " + ex.Message);
             }
         }
         /// <summary>

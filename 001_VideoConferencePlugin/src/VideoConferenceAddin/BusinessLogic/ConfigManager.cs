@@ -16,12 +16,10 @@ namespace VideoConferenceAddin.BusinessLogic
             try
             {
                 Globals.LoadSystemConfig();
-                vcloginEntites = new VCLoginEntites();
                 vcloginEntites = new VCJsonConfig().GetUserConfig();
                 if (Globals.SystemConfigObj != null)
                 {
                     Debug.DebugMessage(3, "SystemConfiguration.json file Found");
-                    sysConfig = new SystemCofig();
                     sysConfig = Globals.SystemConfigObj;
                     if (sysConfig.UseWindowsAuthentication)
                     {
@@ -310,8 +308,7 @@ namespace VideoConferenceAddin.BusinessLogic
 
         public string GetLoginRevisionNumber()
         {
-            VCLoginEntites vcLoginEntites = null;
-            vcLoginEntites = new VCJsonConfig().GetUserConfig();
+            VCLoginEntites vcLoginEntites = new VCJsonConfig().GetUserConfig();
             string revisionnumber = "0";
             try
             {
@@ -324,13 +321,12 @@ namespace VideoConferenceAddin.BusinessLogic
                 }
                 else
                 {
-                    SystemCofig sysConfig = new SystemCofig();
-                    sysConfig = Globals.SystemConfigObj;
+                    SystemCofig sysConfig = Globals.SystemConfigObj;
                     if (sysConfig != null)
                     {
                         if (sysConfig.Revision != null)
                         {
-                            revisionnumber = sysConfig.Revision.ToString();
+                            revisionnumber = sysConfig.Revision;
                         }
                     }
 
@@ -345,8 +341,7 @@ namespace VideoConferenceAddin.BusinessLogic
         }
         public string GetLoginsURL()
         {
-            VCLoginEntites vcLoginEntites = null;
-            vcLoginEntites = new VCJsonConfig().GetUserConfig();
+            VCLoginEntites vcLoginEntites = new VCJsonConfig().GetUserConfig();
             string url = "";
             try
             {
@@ -362,13 +357,12 @@ namespace VideoConferenceAddin.BusinessLogic
                 }
                 else
                 {
-                    SystemCofig sysConfig = new SystemCofig();
-                    sysConfig = Globals.SystemConfigObj;
+                    SystemCofig sysConfig = Globals.SystemConfigObj;
                     if (sysConfig != null)
                     {
                         if (sysConfig.ConferenceManagerUri != null)
                         {
-                            url = sysConfig.ConferenceManagerUri.ToString();
+                            url = sysConfig.ConferenceManagerUri;
                         }
                     }
                     else

@@ -150,7 +150,7 @@ namespace VideoConferenceAddin.BusinessLogic
             {
                 // Any failure is logged and the method returns early, with the finally block still
                 // running.
-                OLCurrentRecipient = ((_NameSpace)objNS).CurrentUser;
+                OLCurrentRecipient = objNS.CurrentUser;
                 OLCurrentUser = OLCurrentRecipient.Name.ToString();
             }
             catch (Exception ex)

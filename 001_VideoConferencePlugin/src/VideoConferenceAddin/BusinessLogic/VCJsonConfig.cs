@@ -90,8 +90,7 @@ namespace VideoConferenceAddin.BusinessLogic
         {
             try
             {
-                string jsonFile = Globals.AppDataFilePath;
-                jsonFile = Globals.AppDataFilePath + "logins.json";
+                string jsonFile = Globals.AppDataFilePath + "logins.json";
                 if (File.Exists(jsonFile))
                 {
                     File.Delete(jsonFile);

@@ -92,10 +92,10 @@ namespace VideoConferenceAddin.BusinessLogic
 
                 // An address containing "@" is taken as SMTP already and skips the Exchange
                 // lookup.
-                string aa = orecip.Address;
-                if (aa != null)
-                    if (aa.Contains("@"))
-                        return aa;
+                string address = orecip.Address;
+                if (address != null)
+                    if (address.Contains("@"))
+                        return address;
 
                 status = "get address Entry";
                 oEntry = orecip.AddressEntry;
@@ -104,12 +104,9 @@ namespace VideoConferenceAddin.BusinessLogic
                 // For non-Exchange entries this is null, and the next line throws; the log then
                 // shows "PrimarySmtpAddress".
                 oExchangeUser = oEntry.GetExchangeUser();
-                string bb = null;
 
                 status = "PrimarySmtpAddress";
-                bb = oExchangeUser.PrimarySmtpAddress;
-
-                return bb;
+                return oExchangeUser.PrimarySmtpAddress;
             }
             catch (Exception ex)
             {

@@ -12,9 +12,7 @@ namespace VideoConferencePlugin.BusinessLogic
             {
                 using (System.Drawing.Graphics graphics = form.CreateGraphics())
                 {
-                    Single DPIValueX = graphics.DpiX;
-
-                    Globals.DPI = GetDPIScaling(DPIValueX);
+                    Globals.DPI = GetDPIScaling(graphics.DpiX);
                 }
 
             }

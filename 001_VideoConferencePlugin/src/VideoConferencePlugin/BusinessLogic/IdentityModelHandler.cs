@@ -22,11 +22,9 @@ namespace VideoConferencePlugin.BusinessLogic
             OidcClient client = null;
             try
             {
-                var devIdentityServerConfiguration = Globals.SystemConfigObj.IdentityAuthorityUri;
-
                 var options = new OidcClientOptions
                 {
-                    Authority = devIdentityServerConfiguration,
+                    Authority = Globals.SystemConfigObj.IdentityAuthorityUri,
                     ClientId = "outlook-plugin",
                     Scope = "openid profile api offline_access",
                     ResponseMode = OidcClientOptions.AuthorizeResponseMode.FormPost,
@@ -106,8 +104,8 @@ namespace VideoConferencePlugin.BusinessLogic
                         // Without the claim the user has no co-space, which is "-1" as in GetCoSpaceId.
                         string coSpaceId = claimObj != null ? claimObj.Value : "-1";
                         Globals.CoSpaceId = coSpaceId;
-                        var jsonConfigSA = new VCJsonConfig();
-                        jsonConfigSA.SaveUserConfig(loginFile);
+                        var jsonConfigObj = new VCJsonConfig();
+                        jsonConfigObj.SaveUserConfig(loginFile);
                         ResultForRetrieveUserData = "success";
                         Globals.LoginStatus = true;
 
@@ -152,8 +150,8 @@ namespace VideoConferencePlugin.BusinessLogic
                     EnDecrypt enDecrypt = new EnDecrypt();
                     string encryptedLoginResult = enDecrypt.Encrypt(loginResultSerialized);
                     loginFile.LoginResult = encryptedLoginResult;
-                    var jsonConfigSA = new VCJsonConfig();
-                    jsonConfigSA.SaveUserConfig(loginFile);
+                    var jsonConfigObj = new VCJsonConfig();
+                    jsonConfigObj.SaveUserConfig(loginFile);
                     ResultForAccessTokenUpdate = "success";
                     Debug.DebugMessage(3, "Obtained a new Access token using existing refersh token ");
                 }
@@ -174,42 +172,32 @@ namespace VideoConferencePlugin.BusinessLogic
         /// <returns></returns>
         public async Task<bool> CheckforNetworkIssue()
         {
-            bool IsIssuenetwork;
+            bool isNetworkIssue;
             try
             {
 
-                var Authority = Globals.SystemConfigObj.IdentityAuthorityUri;
-                var ClientId = "outlook-plugin";
-                var Scopes = "openid profile api offline_access";
-                var ResponseMode = OidcClientOptions.AuthorizeResponseMode.FormPost;
-
-                var RedirectUri = "http://localhost:65010/callback/";
-                var PostLogoutRedirectUri = "com.renreto.cm3://auth/logout";
-
                 var options = new OidcClientOptions()
                 {
-                    Authority = Authority,
-                    ClientId = ClientId,
-                    Scope = Scopes,
-                    ResponseMode = ResponseMode,
-                    RedirectUri = RedirectUri,
-                    PostLogoutRedirectUri = PostLogoutRedirectUri,
+                    Authority = Globals.SystemConfigObj.IdentityAuthorityUri,
+                    ClientId = "outlook-plugin",
+                    Scope = "openid profile api offline_access",
+                    ResponseMode = OidcClientOptions.AuthorizeResponseMode.FormPost,
+                    RedirectUri = "http://localhost:65010/callback/",
+                    PostLogoutRedirectUri = "com.renreto.cm3://auth/logout",
                 };
                 System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
 
                 var client = new OidcClient(options);
-                var stateTask = client.PrepareLoginAsync(null);
-
-                var State = await stateTask;
-                IsIssuenetwork = false;
+                await client.PrepareLoginAsync(null);
+                isNetworkIssue = false;
 
             }
             catch (Exception ex)
             {
-                IsIssuenetwork = true;
+                isNetworkIssue = true;
                 Debug.DebugMessage(2, "Error in CheckforNetworkIssue : in IdentityModelHandler " + ex.Message);
             }
-            return IsIssuenetwork;
+            return isNetworkIssue;
 
         }
 

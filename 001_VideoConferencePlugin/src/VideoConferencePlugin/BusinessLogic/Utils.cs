@@ -64,11 +64,11 @@ namespace VideoConferencePlugin.BusinessLogic
         {
             try
             {
-                Version v1 = new Version(Globals.CurrentAppVersion);
-                Version v2 = new Version(Globals.Manifest.Version);
-                Debug.DebugMessage(3, "Current Version: " + v1 + " Manifest Version: " + v2);
+                Version currentVersion = new Version(Globals.CurrentAppVersion);
+                Version manifestVersion = new Version(Globals.Manifest.Version);
+                Debug.DebugMessage(3, "Current Version: " + currentVersion + " Manifest Version: " + manifestVersion);
 
-                int result = v1.CompareTo(v2);
+                int result = currentVersion.CompareTo(manifestVersion);
                 if (result < 0)
                 {
                     return true;
