@@ -94,8 +94,7 @@ namespace VQCallbackHandler
 
                     // PrepareLoginAsync builds the state that ProcessResponseAsync needs later; it
                     // must be kept in State until the callback arrives.
-                    var stateTask = Client.PrepareLoginAsync();
-                    State = await stateTask;
+                    State = await Client.PrepareLoginAsync();
                     // The browser is opened before the listener starts, so a very fast redirect
                     // can reach a port that is not yet listening.
                     // Mono's shell execute never reaches the desktop's opener, so on Unix the URL
@@ -151,20 +150,19 @@ namespace VQCallbackHandler
                 var response = context.Response;
 
                 string responseString = "";
-                string checkCharQuestionExist = context.Request.Url.ToString();
+                string requestUrl = context.Request.Url.ToString();
                 // A query string means the provider's response reached the server; without one the
                 // page bounces the browser to resend the URL with the fragment moved into the
                 // query.
-                if (checkCharQuestionExist.Contains('?'))
+                if (requestUrl.Contains('?'))
                 {
                     responseString = "<html> <head><title>PELVENOR Conference Manager Login confirmation</title><link rel=\"stylesheet\" href=\"IdentityAuthorityUri/css/pure-min.css\"><link rel=\"stylesheet\" href=\"IdentityAuthorityUri/css/grids-responsive-min.css\"><link rel=\"stylesheet\" href=\"IdentityAuthorityUri/css/cm.css\"></head><body style=\"text-shadow:0 0 0em transparent,0px 0px 0px\"><img src=\"IdentityAuthorityUri/images/logo.png\" class=\"logo pure-img\">  <p style=\"text-align:center;font-size:120%;color:#22A5DE;text-shadow:0 0 0em transparent,0px 0px 0px\">Thank you for verifying your login credentials,<br></br>You are now logged in to the outlook plugin</p> </body></html> ";
                     // Every placeholder occurrence is replaced, so the page's styles and logo load
                     // from the authority's own site.
                     responseString = responseString.Replace("IdentityAuthorityUri", authorityUri);
-                    var formRequest = context.Request.Url.ToString();
                     // The client was set up for redirect mode and reads the response from the
                     // fragment, so the query separator is swapped to match.
-                    var url = formRequest.Replace('?', '#');
+                    var url = requestUrl.Replace('?', '#');
                     // Not awaited; the token exchange runs while this method keeps answering the
                     // browser.
                     GetRefreshTokenAsync(url);
@@ -220,7 +218,7 @@ namespace VQCallbackHandler
                     IAsyncResult result2 = listener.BeginGetContext(new AsyncCallback(ListnerCallback), listener);
                     result2.AsyncWaitHandle.WaitOne();
                 }
-                else if (!checkCharQuestionExist.Contains('?'))
+                else if (!requestUrl.Contains('?'))
                 {
                     // The error page has been written; the process ends.
                     System.Environment.Exit(0);

@@ -32,7 +32,7 @@ namespace VQCallbackHandler
                 // ClearOldDebugFiles parses back.
                 myTraceLog = new FileStream(TracePath + "\\VideoConferenceCallbackLog (" + DateTime.Now.ToString("dd-MM-yy") + ").txt", FileMode.Append);
                 myListener = new TextWriterTraceListener(myTraceLog);
-                Trace.AutoFlush = (true);
+                Trace.AutoFlush = true;
                 Trace.Listeners.Add(myListener);
                 Trace.WriteLineIf(myTraceSwitch.TraceVerbose, "Initialise Trace");
                 System.Diagnostics.Debug.Listeners.Add(new System.Diagnostics.TextWriterTraceListener(Console.Out));
@@ -59,14 +59,13 @@ namespace VQCallbackHandler
                 DebugMessage(3, files.Length.ToString() + " Log files found");
                 foreach (string path in files)
                 {
-                    string val1 = path.Replace(TracePath, "");
-                    int P1 = val1.IndexOf("(") + 1;
-                    int P2 = val1.IndexOf(")");
+                    string fileName = path.Replace(TracePath, "");
+                    int dateStart = fileName.IndexOf("(") + 1;
+                    int dateEnd = fileName.IndexOf(")");
                     // For a name like "VideoConferenceCallbackLog (05-03-24).txt" this gives
                     // "05-03-24".
-                    string dateString = val1.Substring(P1, P2 - P1);
-                    CultureInfo enUS = CultureInfo.InvariantCulture;
-                    DateTime dateValue = DateTime.ParseExact(dateString, "dd-MM-yy", enUS);
+                    string dateString = fileName.Substring(dateStart, dateEnd - dateStart);
+                    DateTime dateValue = DateTime.ParseExact(dateString, "dd-MM-yy", CultureInfo.InvariantCulture);
                     if ((System.DateTime.Now - dateValue).Days > 30)
                     {
                         System.IO.File.Delete(path);
